@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TubeEvent {
+
+	public object currentTarget;
+	public int framenum;
+	
+	public TubeEvent()
+	{
+		
+	}
+	
+	
+}
