@@ -39,7 +39,7 @@ public class BuildBoat : MonoBehaviour
 			Main.currentScene = "Scene_020_BuildBoat";
 		}
 
-		STFAnalytics.LogEvent("Scene_020_BuildBoat");
+		ELNERENAnalytics.LogEvent("Scene_020_BuildBoat");
 		PlayerPrefs.SetInt("scene_020_BuildBoat", 1);
 		PlayerPrefs.Save();
 

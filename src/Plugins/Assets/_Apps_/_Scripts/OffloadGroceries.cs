@@ -52,7 +52,7 @@ public class OffloadGroceries : MonoBehaviour {
             Application.LoadLevelAdditive("scene_000_SplashLoader");
             Main.currentScene = "Scene_080_OffloadGroceries";
         }
-        STFAnalytics.LogEvent("Scene_080_OffloadGroceries");
+        ELNERENAnalytics.LogEvent("Scene_080_OffloadGroceries");
         PlayerPrefs.SetInt("scene_080_OffloadGroceries", 1);
         PlayerPrefs.Save();
 

@@ -27,7 +27,7 @@ public class PickupGroceries : MonoBehaviour {
             Application.LoadLevelAdditive("scene_000_SplashLoader");
             Main.currentScene = "Scene_070_PickupGroceries";
         }
-        STFAnalytics.LogEvent("Scene_070_PickupGroceries");
+        ELNERENAnalytics.LogEvent("Scene_070_PickupGroceries");
         PlayerPrefs.SetInt("scene_070_PickupGroceries", 1);
         PlayerPrefs.Save();
 

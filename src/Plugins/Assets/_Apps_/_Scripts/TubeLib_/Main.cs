@@ -95,6 +95,7 @@ public class Main : MonoBehaviour {
         isSceneSelectReadForInput = false;
 
         isBusyJumpingToOtherScene = false;
+        StartCoroutine(FadeInStartSequence());
 
         if ((SystemInfo.deviceModel == "Amazon Kindle Fire") || (SystemInfo.deviceModel == "Amazon KFOT") || (SystemInfo.deviceModel == "Amazon KFTT") || (SystemInfo.deviceModel == "Amazon KFJWI") || (SystemInfo.deviceModel == "Amazon KFJWA") || (SystemInfo.deviceModel == "Amazon KFSOWI")) {
             isKindle = true;
