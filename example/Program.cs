@@ -75,17 +75,19 @@ public static class Game
 	public static string Look()
 	{
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		System.Collections.Generic.HashSet<Collider> listed = new System.Collections.Generic.HashSet<Collider>();
 		foreach (Camera cam in Camera.allCameras)
 		{
 			sb.AppendLine("camera " + cam.name + ":");
 			foreach (GameObject go in Host.Objects())
 			{
 				Collider c = go.collider;
-				if (!go.activeInHierarchy || c == null || !c.enabled)
+				if (!go.activeInHierarchy || c == null || !c.enabled || listed.Contains(c))
 					continue;
 				Vector3 a = cam.WorldToScreenPoint(c.bounds.min), b = cam.WorldToScreenPoint(c.bounds.max);
 				if (b.x < 0 || b.y < 0 || a.x > Screen.width || a.y > Screen.height)
 					continue;
+				listed.Add(c);
 				sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  tap {0}: x {1:0}..{2:0} y {3:0}..{4:0}", go.name, a.x, b.x, a.y, b.y));
 			}
 		}

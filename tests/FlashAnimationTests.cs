@@ -98,10 +98,13 @@ public class FlashAnimationTests
         mc.gotoAndStop("idle");
         Assert.Equal(10, mc.curFrame);
         Assert.Equal("idle", mc.currentFrameLabel);
+        int origin = 0;
+        mc.addFrameCallback(10, e => origin++);
         mc.play("idle", true);
         Host.Run(2);
         Assert.True(mc.isPlaying);
         Assert.InRange(mc.curFrame, 10, 19.99f);
+        Assert.True(origin >= 5); // each pass of the loop shows its first frame again
         mc.play("intro", false, true);
         Host.Run(1);
         Assert.False(mc.isPlaying);

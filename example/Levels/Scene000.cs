@@ -36,12 +36,9 @@ public static class Scene000
 		{
 			float x = -300 + 200 * (i % 4), y = i < 4 ? 100 : -100;
 			Art.Box(Art.Go(levels[i], main.pivotSceneSelectColliders, x, y), 160, 160).center = new Vector3(0, 0, -20);
-			if (i == 0)
-				continue;
 			// mc_btn30..90: frame 0 visited, frame 1 locked; shown on the menu's frames that hold them
-			FlashMovieClip b = Art.Clip(m, "mc_btn" + (20 + 10 * i), "lock", main.mcSceneSelect.transform, x, y);
-			b.mcparent = main.mcSceneSelect;
-			b.curPlayingSequenceName = "";
+			if (i > 0)
+				Art.Clip(m, "mc_btn" + (20 + 10 * i), "lock", main.mcSceneSelect.transform, x, y).mcparent = main.mcSceneSelect;
 		}
 		Art.End();
 	}

@@ -31,7 +31,6 @@ public static class Scene030
 		s.mcAnim = Art.Clip(m, "mcAnim", "intro", t, 512, 384);
 		s.mcIntro = Art.Clip(m, "mcIntro", "intro", t, 512, 384);
 		s.mcIntroBoat = Art.Clip(m, "mcIntroBoat", "introboat", s.mcIntro.transform, 0, -150);
-		s.mcIntroBoat.curPlayingSequenceName = "";
 		s.mcBoatWave = Art.Clip(m, "mcBoatWave", "wave", t);
 
 		// The level: world y = 1800 - scrolled, z -200 as the boat; the end zone meets the boat before the level reaches y 0.

@@ -353,7 +353,7 @@ public class FlashMovieClip : FlashDisplayObject
                 isPlaying = false;
                 if (loop)
                 {
-                    curFrame -= playbackEnd - playbackOrigin;
+                    curFrame -= playbackEnd - playbackOrigin + 1;
                     isPlaying = true;
                 }
                 else if (returnToOriginOnPlayStop)
