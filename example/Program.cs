@@ -91,6 +91,7 @@ public static class Game
 				sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  tap {0}: x {1:0}..{2:0} y {3:0}..{4:0}", go.name, a.x, b.x, a.y, b.y));
 			}
 		}
+		sb.AppendLine("clips:");
 		foreach (GameObject go in Host.Objects())
 		{
 			FlashMovieClip mc = go.GetComponent<FlashMovieClip>();
