@@ -175,8 +175,8 @@ public static class Scene010
 			pb[i].btnSister2 = pb[(i + 2) % 3];
 		}
 		closeButton close = Button(Art.Clip(m, "mc_btnClose", "btnClose", mg, 2000, 520, 150, 150).gameObject, "onMoreGamesClose", true);
-		for (int i = 0; i < 4; i++)
-			Z(Art.Go("spr_appTile" + i, mg, 350 + 450 * i, -350).transform, 2);
+		for (int i = 0; i < 5; i++)
+			Z(Art.Go("spr_appTile" + i, mg, 350 + 450 * (i % 4), -350 - 500 * (i / 4)).transform, 2);
 		for (int i = 0; i < 3; i++)
 			Z(Art.Go("spr_productTile" + i, mg, i == 1 ? 1480 : 650, i == 2 ? -300 : 250).transform, 2);
 

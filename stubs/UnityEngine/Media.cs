@@ -63,7 +63,22 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public Material material { get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; } set => sharedMaterial = value; }
+		Material own;
+		// As in Unity, the first use of material gives this renderer its own copy of the shared one.
+		public Material material
+		{
+			get
+			{
+				if (own == null || own != sharedMaterial)
+				{
+					own = new Material();
+					if (sharedMaterial != null) { own.color = sharedMaterial.color; own.mainTexture = sharedMaterial.mainTexture; }
+					sharedMaterial = own;
+				}
+				return own;
+			}
+			set { own = sharedMaterial = value; }
+		}
 		// World box: the TextMesh's text box, else the MeshFilter's mesh bounds through the transform.
 		public Bounds bounds
 		{
