@@ -15,49 +15,29 @@ using Page = crossPromotionController.eCurrentPage;
 // Jobs 12-22 (the cross-promotion of the splash level) played as a player would, then the rules they rest on.
 // Screen points are the example's (Scene010): parent button 72,717, gate answer field 512,352, page buttons at y 624.
 [Collection("engine")]
-public class CrossPromotionTests : IDisposable
+public class CrossPromotionTests : GameTest
 {
 	static readonly string Res = Path.Combine(AppContext.BaseDirectory, "Resources");
-	readonly string dir = Path.Combine(Path.GetTempPath(), "crosspromo-" + Guid.NewGuid().ToString("N"));
-	readonly TextWriter stdout = Console.Out;
-	readonly StringWriter output = new StringWriter();
 	readonly string version = CrossPromotionSettings.BUNDLEVERSION, url = CrossPromotionSettings.SINGLE_CONFIGFILE_URL;
 	readonly bool local = CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES, online = CrossPromotionSettings.DEBUG_IS_ONLINE;
 
-	public CrossPromotionTests()
-	{
-		Console.SetOut(output);
-		Host.PersistentDataPath = dir;
-		Directory.CreateDirectory(dir);
-	}
-
 	// The switches a test changes go back to the code's values.
-	public void Dispose()
+	public override void Dispose()
 	{
-		Console.SetOut(stdout);
+		base.Dispose();
 		CrossPromotionSettings.BUNDLEVERSION = version;
 		CrossPromotionSettings.SINGLE_CONFIGFILE_URL = url;
 		CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES = local;
 		CrossPromotionSettings.DEBUG_IS_ONLINE = online;
-		try { Directory.Delete(dir, true); } catch (IOException) { }
 	}
 
-	string Out => output.ToString();
 	int Count(string s) => Out.Split(s).Length - 1;
 	static int Today => DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear;
 	static crossPromotionController Cp => crossPromotionController.Instance;
-	static GameObject G(string name) => Host.Objects().First(g => g.name == name);
-	static FlashMovieClip Clip(string name) => G(name).GetComponent<FlashMovieClip>();
 	static string Text(string name) => G(name).GetComponent<TextMesh>().text;
 	static GameObject Shown(string text) => Host.Objects().First(g => g.GetComponent<TextMesh>() && g.GetComponent<TextMesh>().text == text);
 	static Texture Icon(GameObject g) => g.renderer.material.mainTexture;
 	static void Near(float expected, float actual) => Assert.InRange(actual, expected - 0.1f, expected + 0.1f);
-
-	static void Do(params string[] commands)
-	{
-		foreach (string c in commands)
-			Game.Command(c);
-	}
 
 	static void Start(float wait = 5)
 	{

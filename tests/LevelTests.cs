@@ -6,52 +6,17 @@ using Xunit;
 
 // Jobs 2, 4, 5 (scene loader and menu, build the boat, sail) played through the example's levels as a player would.
 [Collection("engine")]
-public class LevelTests : IDisposable
+public class LevelTests : GameTest
 {
-	readonly TextWriter stdout = Console.Out;
-	readonly StringWriter output = new StringWriter();
-
-	public LevelTests()
-	{
-		Console.SetOut(output);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(stdout);
-	}
-
-	static void Start(string level)
-	{
-		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "leveltests-" + Guid.NewGuid().ToString("N"));
-		Game.Start(level);
-	}
-
-	static void Do(params string[] commands)
-	{
-		foreach (string c in commands)
-			Game.Command(c);
-	}
-
-	static GameObject Obj(string name)
-	{
-		return Host.Objects().First(g => g.name == name);
-	}
-
-	static FlashMovieClip Clip(string name)
-	{
-		return Obj(name).GetComponent<FlashMovieClip>();
-	}
-
 	bool Loaded(string level)
 	{
-		return output.ToString().Contains("Loaded level: " + level);
+		return Out.Contains("Loaded level: " + level);
 	}
 
 	[Fact]
 	public void Job2_MenuShowsVisitedScenesAndJumpsThereBehindTheCurtain()
 	{
-		Start("scene_020_BuildBoat");
+		Game.Start("scene_020_BuildBoat");
 		Do("wait 5");
 		Assert.Equal("out", Clip("greenFadeLayer").curPlayingSequenceName);
 		Assert.Equal("fadeout", Clip("icons").curPlayingSequenceName);
@@ -62,7 +27,7 @@ public class LevelTests : IDisposable
 		Assert.Equal(1, (int)Clip("mc_btn40").curFrame);
 		Do("click 412 484", "wait 3");
 		Assert.True(Loaded("scene_030_SailBoat"));
-		Assert.Contains("Sound: play snd_curtain_close", output.ToString());
+		Assert.Contains("Sound: play snd_curtain_close", Out);
 		Assert.Equal("open", Clip("loader").curPlayingSequenceName);
 		Assert.Equal("scene_030_SailBoat", Main.currentScene);
 	}
@@ -70,12 +35,12 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void Job4_FrontAndBackBlockMakeTheBoatTypeThenSail()
 	{
-		Start("scene_020_BuildBoat");
-		AudioSource music = Obj("snd_music_boat").GetComponent<AudioSource>();
+		Game.Start("scene_020_BuildBoat");
+		AudioSource music = G("snd_music_boat").GetComponent<AudioSource>();
 		Do("wait 3");
 		Assert.Equal("float", Clip("mc_front_1").curPlayingSequenceName);
 		Do("click 724 500", "wait 2");
-		Assert.False(Obj("mc_front_0").activeSelf);
+		Assert.False(G("mc_front_0").activeSelf);
 		Do("click 300 250", "wait 3");
 		Assert.Equal(2, Main.boatType);
 		Assert.True(Loaded("scene_030_SailBoat"));
@@ -86,15 +51,15 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void Job5_SteerTapAnAnimalAndReachTheEndZone()
 	{
-		Start("scene_030_SailBoat");
+		Game.Start("scene_030_SailBoat");
 		Do("wait 7", "press 512 150", "drag 900 400", "wait 1");
-		Assert.True(Obj("boat").transform.position.x > 600);
+		Assert.True(G("boat").transform.position.x > 600);
 		Assert.Contains(Clip("mc_boat0").curPlayingSequenceName, new[] { "right", "straight_right" });
 		Do("release");
-		Vector3 p = Obj("mc_abe").transform.position;
+		Vector3 p = G("mc_abe").transform.position;
 		Do("click " + (int)p.x + " " + (int)p.y);
 		Assert.Equal("active", Clip("mc_abe").curPlayingSequenceName);
-		Assert.Contains("Sound: play snd_monkeys", output.ToString());
+		Assert.Contains("Sound: play snd_monkeys", Out);
 		Do("wait 12");
 		Assert.True(Loaded("scene_040_PickupHay"));
 	}
@@ -102,16 +67,16 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void Job5_BumpingAnAnimalPlaysIt()
 	{
-		Start("scene_030_SailBoat");
+		Game.Start("scene_030_SailBoat");
 		Do("wait 7", "press 310 250", "wait 2", "release");
 		Assert.Equal("active", Clip("mc_abe").curPlayingSequenceName);
-		Assert.Contains("Sound: play snd_monkeys", output.ToString());
+		Assert.Contains("Sound: play snd_monkeys", Out);
 	}
 
 	[Fact]
 	public void EscapeInBuildBoatGoesBackToTheSplash()
 	{
-		Start("scene_020_BuildBoat");
+		Game.Start("scene_020_BuildBoat");
 		Do("wait 1", "key Escape", "wait 2");
 		Assert.True(Loaded("scene_010_Splash"));
 		Assert.False(Main.main.mcSceneSelectButton.gameObject.activeSelf);
@@ -120,21 +85,21 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void LockedSceneDoesNotJumpAndATapElsewhereClosesTheMenu()
 	{
-		Start("scene_020_BuildBoat");
+		Game.Start("scene_020_BuildBoat");
 		Do("wait 1", "click 890 730", "wait 1", "click 612 484", "wait 2");
 		Assert.False(Loaded("scene_040_PickupHay"));
-		Assert.True(Obj("pivotSceneSelectColliders").activeSelf);
+		Assert.True(G("pivotSceneSelectColliders").activeSelf);
 		Do("click 100 100", "wait 1");
 		Assert.Equal("exit", Clip("mcSceneSelect").curPlayingSequenceName);
-		Assert.False(Obj("pivotSceneSelectColliders").activeSelf);
+		Assert.False(G("pivotSceneSelectColliders").activeSelf);
 	}
 
 	[Fact]
 	public void TheLevelScrollsTwiceAsFastInTheCurrent()
 	{
-		Start("scene_030_SailBoat");
+		Game.Start("scene_030_SailBoat");
 		Do("wait 7");
-		Transform level = Obj("mcLevel").transform;
+		Transform level = G("mcLevel").transform;
 		float y = level.position.y;
 		Do("wait 1");
 		Assert.InRange(y - level.position.y, 140, 160);
@@ -147,7 +112,7 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void KindleFlipsPortraitThenAutoRotates()
 	{
-		Start("scene_050_Crane");
+		Game.Start("scene_050_Crane");
 		Host.DeviceModel = "Amazon KFOT";
 		Screen.orientation = ScreenOrientation.Portrait;
 		Application.LoadLevelAdditive("scene_000_SplashLoader");
