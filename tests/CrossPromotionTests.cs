@@ -296,6 +296,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	// Online: the config from a server on 127.0.0.1 (max-age from Cache-Control), the three content XMLs and icons fetched and saved.
+	// Then the server fails (error pages, an empty info): the saved copies stand in and the banner still comes.
 	[Fact]
 	public void OnlineConfigReadsMaxAgeFromTheHeaderAndTheFetchedContentIsSaved()
 	{
@@ -308,6 +309,7 @@ public class CrossPromotionTests : GameTest
 		server.Start();
 		Task.Delay(30000).ContinueWith(_ => server.Close());
 		ConcurrentQueue<string> asked = new ConcurrentQueue<string>();
+		bool failing = false;
 		Task.Run(async () =>
 		{
 			while (server.IsListening)
@@ -316,6 +318,16 @@ public class CrossPromotionTests : GameTest
 				try { x = await server.GetContextAsync(); } catch { return; }
 				string name = x.Request.Url.AbsolutePath.Trim('/'), file = Path.Combine(Res, name.Replace("_online", ""));
 				asked.Enqueue(name);
+				if (failing)
+				{
+					if (name != "info_online.xml") // an error page; the info an empty answer
+					{
+						x.Response.StatusCode = 500;
+						x.Response.OutputStream.Write(Encoding.UTF8.GetBytes("Server error"));
+					}
+					x.Response.Close();
+					continue;
+				}
 				byte[] body = name.EndsWith(".png") ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes(File.ReadAllText(file)
 					.Replace("http://promo.example/crosspromotiontest/", site).Replace(">promoIcon<", ">" + site + "promoIcon.png<"));
 				if (name == "config.xml")
@@ -343,6 +355,21 @@ public class CrossPromotionTests : GameTest
 			Assert.Contains("Fire engine", File.ReadAllText(Path.Combine(dir, "applinks.xml")));
 			Assert.True(File.Exists(Path.Combine(dir, "promoIcon.png")));
 			Assert.Equal(1, Icon(G("textureSplashIconPromo")).width);
+			Assert.True(Clip("mc_splashBanner").isPlaying);
+
+			failing = true;
+			asked.Clear();
+			CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES = false;
+			PlayerPrefs.SetInt("lastDateOnline", Today - 10); // past max-age: content is being updated
+			Game.Start("scene_010_Splash");
+			for (int i = 0; i < 1000 && !Clip("mc_splashBanner").isPlaying; i++)
+			{
+				Host.Frame();
+				Thread.Sleep(5);
+			}
+			Assert.Contains("info_online.xml", asked); // from the saved config
+			Assert.NotNull(Shown("Our website"));
+			Assert.Contains("Farm book", G("gob_productsMenu").GetComponentsInChildren<appTile>().Select(t => t.transform.Find("text").GetComponent<TextMesh>().text));
 			Assert.True(Clip("mc_splashBanner").isPlaying);
 		}
 		finally

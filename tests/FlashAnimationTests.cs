@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -232,5 +233,44 @@ public class FlashAnimationTests
         Vector3[] v = Drawn(hook);
         Assert.Equal(4, v.Length);
         Near(-10, 5, v[0]);
+        FlashSprite again = mc.createHookSprite("body");
+        mc.spriteChildren = new FlashSprite[] { null, again }; // an empty slot, as a scene's list may hold
+        mc.destroyAllHookSprites();
+        Assert.True(again == null);
+    }
+
+    // A sprite taken out of the middle of the manager's list: the others keep their entries, a new one takes a free
+    // entry, and the mesh draws only the active ones (20 fill the mesh; 19 leave its last quad empty).
+    [Fact]
+    public void RemovedSpriteFreesItsEntryAndIsNoLongerDrawn()
+    {
+        Host.Reset();
+        FlashAnimationManager m = Manager();
+        m.refreshAtlasData();
+        MethodInfo refresh = typeof(TPSpriteManager).GetMethod("refreshMesh", BindingFlags.NonPublic | BindingFlags.Instance);
+        TPSpriteManager.TPSprite[] s = new TPSpriteManager.TPSprite[21];
+        TPSpriteManager.TPSpriteWithTrans[] e = new TPSpriteManager.TPSpriteWithTrans[21];
+        for (int i = 0; i < 21; i++)
+        {
+            s[i] = new TPSpriteManager.TPSprite();
+            s[i].info = m.getSpriteInfo("box");
+            s[i].position = new Vector2(100 * i, 0);
+            if (i < 20)
+                e[i] = m.putSpriteInList(s[i], null, TPSpriteManager.getIdentity());
+        }
+        refresh.Invoke(m, new object[] { m.gameObject, 0 });
+        Assert.Equal(80, Drawn(m).Length);
+        m.removeSpriteFromList(s[5]);
+        refresh.Invoke(m, new object[] { m.gameObject, 0 });
+        Vector3[] v = Drawn(m);
+        Assert.Equal(76, v.Length);
+        Assert.DoesNotContain(v, p => p.x > 480 && p.x < 520);
+        m.putSpriteInList(s[20], null, TPSpriteManager.getIdentity());
+        Assert.Same(s[19], e[19].sprite);
+        refresh.Invoke(m, new object[] { m.gameObject, 0 });
+        v = Drawn(m);
+        Assert.Equal(80, v.Length);
+        Assert.Contains(v, p => p.x > 1880 && p.x < 1920);
+        Assert.Contains(v, p => p.x > 1980 && p.x < 2020);
     }
 }

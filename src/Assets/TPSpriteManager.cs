@@ -260,10 +260,12 @@ public class TPSpriteManager : MonoBehaviour {
 		if(i == activeSpriteCount)
 			return;
 		
+		TPSpriteWithTrans removed = sprites[i];
 		for(int k=i;k<activeSpriteCount-1;k++)
 		{
 			sprites[k] = sprites[k+1];
 		}
+		sprites[activeSpriteCount-1] = removed;
 		
 		activeSpriteCount--;
 		
@@ -331,8 +333,9 @@ public class TPSpriteManager : MonoBehaviour {
 		int v = 0;
 		int t = 0;
 		int sc = 0;
-		foreach(TPSpriteWithTrans s in sprites)
+		for(int si=0;si<activeSpriteCount;si++)
 		{				
+			TPSpriteWithTrans s = sprites[si];
 			TPSprite tpspr = s.sprite;
 			if(tpspr == null)
 				continue;
@@ -458,7 +461,7 @@ public class TPSpriteManager : MonoBehaviour {
 
 		}
 		
-		for(;sc < _spritesAllocated-1; sc++)
+		for(;sc < _spritesAllocated; sc++)
 		{
 			tri[t] = 0;
 			tri[t+1] = 0;

@@ -69,8 +69,10 @@ public class unlockScreen : MonoBehaviour {
 		}
 		setText(textAnswer, currentAnswer);
 		
-		textAnswer.transform.localScale = new Vector3(origScaleX, origScaleY);
-		textAnswer.transform.localRotation = origRotation;
+		if(!firstInit){
+			textAnswer.transform.localScale = new Vector3(origScaleX, origScaleY);
+			textAnswer.transform.localRotation = origRotation;
+		}
 	
 		iTween.Stop();
 		answerClicked = true;

@@ -766,6 +766,8 @@ public class FlashMovieClip : FlashDisplayObject
     {
         foreach (FlashSprite fsp in spriteChildren)
         {
+            if (fsp == null)
+                continue;
             GameObject.Destroy(fsp.gameObject);
         }
         spriteChildren = new FlashSprite[0];

@@ -201,8 +201,10 @@ public class crossPromotionController : MonoBehaviour {
 				}
 			}
 
-		    _xmlUnparsedConfig = wwwConfig.text;	
-	    } else {
+		    _xmlUnparsedConfig = wwwConfig.error == null ? wwwConfig.text : string.Empty;	
+	    }
+	    // offline, or the download failed: the saved copy or the build's config
+	    if (_xmlUnparsedConfig == string.Empty) {
 		    if (!CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES) {
 				if (maxKeyDefined) {
 			   		string filepath = Application.persistentDataPath+"/config.xml";
@@ -577,15 +579,17 @@ public class crossPromotionController : MonoBehaviour {
 		if (CrossPromotionSettings.isOnline) {
  			WWW _www = new WWW(_xmlUrl);
 		  	yield return _www;
-		    xmlUnparsed = _www.text;
+		    xmlUnparsed = _www.error == null ? _www.text : string.Empty;
 		    
-			if (CrossPromotionSettings.isUpdatingContent) {
+			if (CrossPromotionSettings.isUpdatingContent && xmlUnparsed != string.Empty) {
 				XDocument _xmlDoc = XDocument.Parse(xmlUnparsed);
 				print (" Saving file: " + Application.persistentDataPath+"/" + _xmlOffline + ".xml");
 				_xmlDoc.Save (Application.persistentDataPath+"/" + _xmlOffline + ".xml");
 			}
 		    
-		} else {
+		}
+		// offline, or the download failed: the saved copy or the build's
+		if (xmlUnparsed == string.Empty) {
 		    if (!CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES) {
 			   	string filepath = Application.persistentDataPath+"/" + _xmlOffline + ".xml";
 			   	
