@@ -336,16 +336,21 @@ public class CrossPromotionTests : GameTest
 				x.Response.Close();
 			}
 		});
-		try
+		// The splash, run until the banner plays while the server answers in the background.
+		void StartUntilTheBanner()
 		{
-			CrossPromotionSettings.SINGLE_CONFIGFILE_URL = site + "config.xml";
-			CrossPromotionSettings.DEBUG_IS_ONLINE = true;
 			Game.Start("scene_010_Splash");
 			for (int i = 0; i < 1000 && !Clip("mc_splashBanner").isPlaying; i++)
 			{
 				Host.Frame();
 				Thread.Sleep(5);
 			}
+		}
+		try
+		{
+			CrossPromotionSettings.SINGLE_CONFIGFILE_URL = site + "config.xml";
+			CrossPromotionSettings.DEBUG_IS_ONLINE = true;
+			StartUntilTheBanner();
 			Assert.Contains("IsOnline: True", Out);
 			Assert.Equal(3, PlayerPrefs.GetInt("maxAge"));
 			Assert.Subset(asked.ToHashSet(), new HashSet<string> { "config.xml", "info_online.xml", "products_online.xml", "applinks_online.xml", "promoIcon.png" });
@@ -361,12 +366,7 @@ public class CrossPromotionTests : GameTest
 			asked.Clear();
 			CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES = false;
 			PlayerPrefs.SetInt("lastDateOnline", Today - 10); // past max-age: content is being updated
-			Game.Start("scene_010_Splash");
-			for (int i = 0; i < 1000 && !Clip("mc_splashBanner").isPlaying; i++)
-			{
-				Host.Frame();
-				Thread.Sleep(5);
-			}
+			StartUntilTheBanner();
 			Assert.Contains("info_online.xml", asked); // from the saved config
 			Assert.NotNull(Shown("Our website"));
 			Assert.Contains("Farm book", G("gob_productsMenu").GetComponentsInChildren<appTile>().Select(t => t.transform.Find("text").GetComponent<TextMesh>().text));

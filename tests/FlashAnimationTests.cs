@@ -249,7 +249,7 @@ public class FlashAnimationTests
         m.refreshAtlasData();
         MethodInfo refresh = typeof(TPSpriteManager).GetMethod("refreshMesh", BindingFlags.NonPublic | BindingFlags.Instance);
         TPSpriteManager.TPSprite[] s = new TPSpriteManager.TPSprite[21];
-        TPSpriteManager.TPSpriteWithTrans[] e = new TPSpriteManager.TPSpriteWithTrans[21];
+        TPSpriteManager.TPSpriteWithTrans[] e = new TPSpriteManager.TPSpriteWithTrans[20];
         for (int i = 0; i < 21; i++)
         {
             s[i] = new TPSpriteManager.TPSprite();
