@@ -38,19 +38,19 @@ public class productsMenu : MonoBehaviour {
 
 	void parseXml(){
 		StartCoroutine("checkLoadDone");
-		XDocument X_doc = XDocument.Parse(xmlUnparsedText);
+		XDocument xdoc = XDocument.Parse(xmlUnparsedText);
 		
 		startPosition = transform.Find("startPosition").gameObject;
 		nextPos = startPosition.transform.position;
 		initY = nextPos.y;
 		
-		foreach (XElement element in X_doc.Root.Descendants("product")) {
+		foreach (XElement element in xdoc.Root.Descendants("product")) {
 			if(numProductTiles < 16){
-				string _headline = (string)element.Element("headline").Value;
-				string _iconUrl = (string)element.Element("iconUrl").Value;
+				string _headline = element.Element("headline").Value;
+				string _iconUrl = element.Element("iconUrl").Value;
 				string _linkUrl = string.Empty;
 				if(element.Element("linkUrl") != null){
-					_linkUrl = (string)element.Element("linkUrl").Value;
+					_linkUrl = element.Element("linkUrl").Value;
 				}
 				addLink(_headline, _iconUrl, _linkUrl);
 			}

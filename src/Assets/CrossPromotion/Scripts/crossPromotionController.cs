@@ -543,7 +543,7 @@ public class crossPromotionController : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 		}
 		appLinksMenu appLinkComp = gobMoreApps.GetComponent("appLinksMenu") as appLinksMenu;
-		textureSplashIconPromo.renderer.material.mainTexture = (Texture)appLinkComp.getFeaturedAppIcon();        
+		textureSplashIconPromo.renderer.material.mainTexture = appLinkComp.getFeaturedAppIcon();        
 		iconReady = true;
 	}
 	
@@ -613,26 +613,26 @@ public class crossPromotionController : MonoBehaviour {
 		}
 		
 		if (menuType==eCurrentPage.information) {
-			informationMenu compo = gobInformation.GetComponent("informationMenu") as informationMenu;
-			compo.setXmlUnparsed(xmlUnparsed);
+			informationMenu informationComp = gobInformation.GetComponent("informationMenu") as informationMenu;
+			informationComp.setXmlUnparsed(xmlUnparsed);
 		}
 		if (menuType==eCurrentPage.products) {
-			productsMenu compo_ = gobProducts.GetComponent("productsMenu") as productsMenu;
-			compo_.setXmlUnparsed(xmlUnparsed);
+			productsMenu productsComp = gobProducts.GetComponent("productsMenu") as productsMenu;
+			productsComp.setXmlUnparsed(xmlUnparsed);
 		}
 		if (menuType==eCurrentPage.moreApps) {
-			appLinksMenu compoo = gobMoreApps.GetComponent("appLinksMenu") as appLinksMenu;
-			compoo.setXmlUnparsed(xmlUnparsed);
+			appLinksMenu appLinksComp = gobMoreApps.GetComponent("appLinksMenu") as appLinksMenu;
+			appLinksComp.setXmlUnparsed(xmlUnparsed);
 		}
     }
     
     public void forceButton(string btnName, bool on) {
-    	GameObject ff = GameObject.Find(btnName);
-    	if (!ff) {
+    	GameObject gobButton = GameObject.Find(btnName);
+    	if (!gobButton) {
     		print (" !! Can't find button: " + btnName);
     		return;
     	}
-    	closeButton closePage = ff.GetComponent("closeButton") as closeButton;
+    	closeButton closePage = gobButton.GetComponent("closeButton") as closeButton;
     	closePage.force(on);
     }
 

@@ -418,7 +418,7 @@ public class SailBoat : MonoBehaviour
 					if( direc.magnitude > _MoveSpeed ) {
 							direc = direc.normalized * _MoveSpeed;			
 						}
-					bodyBoat.AddForce(new Vector3(direc.x, direc.y, direc.z) * 100); 
+					bodyBoat.AddForce(direc * 100); 
 				}
 			}
 		}
