@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Page = crossPromotionController.eCurrentPage;
 
-// Jobs 12-22 (the cross-promotion of the splash level) played as a player would, then the rules they rest on.
+// The cross-promotion of the splash level played as a player would, then the rules they rest on.
 // Screen points are the example's (Scene010): parent button 72,717, gate answer field 512,352, page buttons at y 624.
 [Collection("engine")]
 public class CrossPromotionTests : GameTest
@@ -65,7 +65,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job12_FirstRunLoadsTheBuildsConfigAndContentThenTheBannerShowsAndHides()
+	public void FirstRunLoadsTheBuildsConfigAndContentThenTheBannerShowsAndHides()
 	{
 		Start(3);
 		Assert.False(Clip("mc_splashBanner").isPlaying);
@@ -91,7 +91,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job13_ParentButtonAskedASumAnsweredRightOpensTheInformationPage()
+	public void ParentButtonAskedASumAnsweredRightOpensTheInformationPage()
 	{
 		Start();
 		Do("click 72 717", "wait 0.6");
@@ -108,7 +108,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job14_InformationPageLaysOutTheXmlAndCustomLinkOneOpensItsUrl()
+	public void InformationPageLaysOutTheXmlAndCustomLinkOneOpensItsUrl()
 	{
 		Start();
 		Gate();
@@ -122,7 +122,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job15_ProductsPageShowsTheTilesAndATileOpensItsLink()
+	public void ProductsPageShowsTheTilesAndATileOpensItsLink()
 	{
 		Start();
 		Gate();
@@ -137,7 +137,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job16_MoreAppsButtonThroughTheGateOpensTheFeaturedAppAndTiles()
+	public void MoreAppsButtonThroughTheGateOpensTheFeaturedAppAndTiles()
 	{
 		Start();
 		Gate("click 856 115");
@@ -152,7 +152,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job17_ShortTapOpensALinkAfterItsSoundAHeldOneDoesNotAndDraggingScrolls()
+	public void ShortTapOpensALinkAfterItsSoundAHeldOneDoesNotAndDraggingScrolls()
 	{
 		Start();
 		Gate();
@@ -168,7 +168,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job18_PageButtonsSwitchPagesOneLitAtATimeAndCloseReturnsToTheBanner()
+	public void PageButtonsSwitchPagesOneLitAtATimeAndCloseReturnsToTheBanner()
 	{
 		Start();
 		Gate();
@@ -193,7 +193,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job19_OldVersionAsksForTheUpdateOkOpensTheStoreCancelLetsTheBannerOn()
+	public void OldVersionAsksForTheUpdateOkOpensTheStoreCancelLetsTheBannerOn()
 	{
 		CrossPromotionSettings.BUNDLEVERSION = "0.9.0";
 		Start();
@@ -210,7 +210,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job20_EscapeOpensTheQuitDialogEscapeOrCancelClosesItQuitQuits()
+	public void EscapeOpensTheQuitDialogEscapeOrCancelClosesItQuitQuits()
 	{
 		Start();
 		Do("key Escape");
@@ -227,7 +227,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job21_TextsWrapToTheirWidthAndThePagesFitTheScreen()
+	public void TextsWrapToTheirWidthAndThePagesFitTheScreen()
 	{
 		Start();
 		Assert.Equal("Drive the truck and serve ice\ncream.", Text("featuredText"));
@@ -243,7 +243,7 @@ public class CrossPromotionTests : GameTest
 	}
 
 	[Fact]
-	public void Job22_ButtonPressesPlayTheirSounds()
+	public void ButtonPressesPlayTheirSounds()
 	{
 		Start();
 		Gate();

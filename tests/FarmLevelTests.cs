@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 6-11 driven through the example's levels as a player would (see example/Levels/Scene040..080.cs for the layout).
+// The farm levels, click-to-animate and confetti driven through the example's levels as a player would (see example/Levels/Scene040..080.cs for the layout).
 [Collection("engine")]
 public class FarmLevelTests : GameTest
 {

@@ -70,7 +70,7 @@ public class FlashAnimationTests
     }
 
     [Fact]
-    public void Job1_ClipPlaysLabelledSequenceAndCallsFinish()
+    public void ClipPlaysLabelledSequenceAndCallsFinish()
     {
         Host.Reset();
         FlashMovieClip mc = Clip(Manager(), "anim");

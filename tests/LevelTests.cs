@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 2, 4, 5 (scene loader and menu, build the boat, sail) played through the example's levels as a player would.
+// The scene loader and menu, building the boat and sailing, played through the example's levels as a player would.
 [Collection("engine")]
 public class LevelTests : GameTest
 {
@@ -11,7 +11,7 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void Job2_MenuShowsVisitedScenesAndJumpsThereBehindTheCurtain()
+	public void MenuShowsVisitedScenesAndJumpsThereBehindTheCurtain()
 	{
 		Game.Start("scene_020_BuildBoat");
 		Do("wait 5");
@@ -30,7 +30,7 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void Job4_FrontAndBackBlockMakeTheBoatTypeThenSail()
+	public void FrontAndBackBlockMakeTheBoatTypeThenSail()
 	{
 		Game.Start("scene_020_BuildBoat");
 		AudioSource music = G("snd_music_boat").GetComponent<AudioSource>();
@@ -46,7 +46,7 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void Job5_SteerTapAnAnimalAndReachTheEndZone()
+	public void SteerTapAnAnimalAndReachTheEndZone()
 	{
 		Game.Start("scene_030_SailBoat");
 		Do("wait 7", "press 512 150", "drag 900 400", "wait 1");
@@ -62,7 +62,7 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void Job5_BumpingAnAnimalPlaysIt()
+	public void BumpingAnAnimalPlaysIt()
 	{
 		Game.Start("scene_030_SailBoat");
 		Do("wait 7", "press 310 250", "wait 2", "release");

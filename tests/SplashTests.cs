@@ -3,7 +3,7 @@ using Xunit;
 [Collection("engine")]
 public class SplashTests : GameTest
 {
-	// Job 3: splash (first-time delay, then idle), cross-promotion banner, Play down/up, outro, jump to scene_020.
+	// The splash (first-time delay, then idle), cross-promotion banner, Play down/up, outro, jump to scene_020.
 	[Fact]
 	public void PlayGoesFromTheSplashToBuildBoat()
 	{
