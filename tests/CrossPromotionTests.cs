@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -19,7 +20,7 @@ public class CrossPromotionTests : GameTest
 {
 	static readonly string Res = Path.Combine(AppContext.BaseDirectory, "Resources");
 	readonly string version = CrossPromotionSettings.BUNDLEVERSION, url = CrossPromotionSettings.SINGLE_CONFIGFILE_URL;
-	readonly bool local = CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES, online = CrossPromotionSettings.DEBUG_IS_ONLINE;
+	readonly bool local = CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES, online = CrossPromotionSettings.DEBUG_IS_ONLINE, overridden = CrossPromotionSettings.DEBUG_OVERRIDE_IS_ONLINE;
 
 	// The switches a test changes go back to the code's values.
 	public override void Dispose()
@@ -29,6 +30,7 @@ public class CrossPromotionTests : GameTest
 		CrossPromotionSettings.SINGLE_CONFIGFILE_URL = url;
 		CrossPromotionSettings.DEBUG_FORCE_LOCALRESOURCES = local;
 		CrossPromotionSettings.DEBUG_IS_ONLINE = online;
+		CrossPromotionSettings.DEBUG_OVERRIDE_IS_ONLINE = overridden;
 	}
 
 	int Count(string s) => Out.Split(s).Length - 1;
@@ -195,6 +197,9 @@ public class CrossPromotionTests : GameTest
 	[Fact]
 	public void OldVersionAsksForTheUpdateOkOpensTheStoreCancelLetsTheBannerOn()
 	{
+		CrossPromotionSettings.BUNDLEVERSION = "1.3"; // fewer parts than the config's 1.0.0, and newer
+		Start();
+		Assert.DoesNotContain("Version outdated!", Out);
 		CrossPromotionSettings.BUNDLEVERSION = "0.9.0";
 		Start();
 		Assert.Contains("Version outdated!", Out);
@@ -297,6 +302,7 @@ public class CrossPromotionTests : GameTest
 
 	// Online: the config from a server on 127.0.0.1 (max-age from Cache-Control), the three content XMLs and icons fetched and saved.
 	// Then the server fails (error pages, an empty info): the saved copies stand in and the banner still comes.
+	// Last, with no debug override, a probe still unanswered after its 2 s leaves the device offline.
 	[Fact]
 	public void OnlineConfigReadsMaxAgeFromTheHeaderAndTheFetchedContentIsSaved()
 	{
@@ -331,7 +337,7 @@ public class CrossPromotionTests : GameTest
 				byte[] body = name.EndsWith(".png") ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes(File.ReadAllText(file)
 					.Replace("http://promo.example/crosspromotiontest/", site).Replace(">promoIcon<", ">" + site + "promoIcon.png<"));
 				if (name == "config.xml")
-					x.Response.Headers["Cache-Control"] = "public, max-age=3";
+					x.Response.Headers["Cache-Control"] = "public, max-age=259200"; // 3 days in seconds
 				x.Response.OutputStream.Write(body);
 				x.Response.Close();
 			}
@@ -371,6 +377,14 @@ public class CrossPromotionTests : GameTest
 			Assert.NotNull(Shown("Our website"));
 			Assert.Contains("Farm book", G("gob_productsMenu").GetComponentsInChildren<appTile>().Select(t => t.transform.Find("text").GetComponent<TextMesh>().text));
 			Assert.True(Clip("mc_splashBanner").isPlaying);
+
+			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			CrossPromotionSettings.SINGLE_CONFIGFILE_URL = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/config.xml";
+			CrossPromotionSettings.DEBUG_OVERRIDE_IS_ONLINE = false;
+			Start(3);
+			silent.Stop();
+			Assert.EndsWith("False", Out.Split('\n').Last(l => l.StartsWith("IsOnline")).Trim());
 		}
 		finally
 		{
@@ -486,11 +500,16 @@ public class CrossPromotionTests : GameTest
 		byte[] png = File.ReadAllBytes(Path.Combine(Res, "promoIcon.png"));
 		png[19] = 3;
 		File.WriteAllBytes(Path.Combine(dir, "tileA.png"), png);
-		File.WriteAllText(Path.Combine(dir, "info.xml"), "<information><item type=\"h1\">Top</item><item type=\"image\"><imageUrl>http://h/pics/tileA.jpg</imageUrl>"
-			+ "<imageWidthScale>50</imageWidthScale><imageHeightScale>200</imageHeightScale></item><item type=\"body\">Under</item></information>");
+		File.WriteAllBytes(Path.Combine(dir, "tile.A.png"), png);
+		File.WriteAllText(Path.Combine(dir, "info.xml"), "<information><item type=\"h1\">Top</item><item type=\"image\"><imageUrl>http://h/pics/tile.A.jpg</imageUrl>"
+			+ "<imageWidthScale>50.0</imageWidthScale><imageHeightScale>200</imageHeightScale></item><item type=\"body\">Under</item></information>");
 		File.WriteAllText(Path.Combine(dir, "products.xml"), Items("products", "product", "linkUrl", "http://h/x/tileA"));
-		File.WriteAllText(Path.Combine(dir, "applinks.xml"), Items("appLinks", "appLink", "linkUrlAndroid", "http://h/icons/tileA.jpg promoIcon none",
+		File.WriteAllText(Path.Combine(dir, "applinks.xml"), Items("appLinks", "appLink", "linkUrlAndroid", "http://h/icons/tile.A.jpg promoIcon none",
 			"<appLinkFeatured><headline>F</headline><body>B</body><iconUrl>promoIcon</iconUrl><linkUrlAndroid>http://p/f</linkUrlAndroid></appLinkFeatured>"));
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone(); // a device whose numbers are written 50,0
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 		Start();
 		GameObject image = G("texturePicture(Clone)");
 		Assert.Equal(new Vector3(0.5f, 1, 2), image.transform.localScale);

@@ -104,6 +104,10 @@ public class FarmLevelTests : GameTest
 		Do("wait 1.5");
 		Assert.Equal("idle", cow.curPlayingSequenceName);
 		Assert.True(cow.isPlaying && cow.loop);
+		G("mc_cow").GetComponent<PlayAnimOnClick>().sndClick = null; // no sound: the loop still resumes
+		Do("click 150 600", "wait 1.5");
+		Assert.Equal("idle", cow.curPlayingSequenceName);
+		Assert.DoesNotContain("Exception", Out);
 	}
 
 	[Fact]

@@ -4,13 +4,13 @@ using UnityEngine;
 using Xunit;
 
 [Collection("engine")]
-public class FlashAnimationTests
+public class FlashAnimationTests : GameTest
 {
     // One 20x10 sprite "box"; ' stands for "
     const string Atlas = "{'frames':{'box':{'frame':{'x':0,'y':0,'w':20,'h':10},'spriteSourceSize':{'x':0,'y':0,'w':20,'h':10},'sourceSize':{'w':20,'h':10},'rotated':false}},'meta':{'size':{'w':64,'h':64}}}";
     const string Timeline = "{'sequences':{"
         + "'anim':{'frames':20,'labels':{'0':'intro','5':'event_hit','7':'sound_moo','10':'idle'},'sprites':[{'frame':0,'framespan':20,'infoName':'box','instanceName':'body'}]},"
-        + "'shapes':{'frames':3,'sprites':[{'frame':0,'infoName':'box','instanceName':'body','x':100,'y':50,'alpha':0.5},"
+        + "'shapes':{'frames':3,'labels':{'0':'a','1':'event','2':'c'},'sprites':[{'frame':0,'infoName':'box','instanceName':'body','x':100,'y':50,'alpha':0.5},"
         + "{'frame':1,'infoName':'box','instanceName':'body','rotation':90},{'frame':2,'infoName':'box','instanceName':'body','skewX':30}]},"
         + "'parent':{'frames':10,'sprites':[{'frame':0,'framespan':10,'infoName':'box','instanceName':'a'},"
         + "{'frame':0,'framespan':5,'subsequence':'child','instanceName':'child','x':100,'scaleX':2,'z':-1}]},"
@@ -114,6 +114,8 @@ public class FlashAnimationTests
         Host.Run(1);
         Assert.False(mc.isPlaying);
         Assert.Equal(19, mc.curFrame);
+        mc.play(3);
+        Assert.Equal(3, mc.curFrameInCurSequence); // a frame number plays no named range
     }
 
     [Fact]
@@ -134,6 +136,12 @@ public class FlashAnimationTests
         mc.addFrameCallback("idle", 2, e => hits.Add(e.framenum));
         Host.Run(0.3f);
         Assert.Equal(new[] { 12, 15 }, hits);
+        FlashMovieClip shapes = Clip(m, "shapes");
+        int past = 0;
+        shapes.addFrameCallback("event", 1, e => past++); // past its one-frame range: refused, not fired in "c"
+        shapes.play(0);
+        Host.Run(0.3f);
+        Assert.Equal(0, past);
     }
 
     [Fact]
@@ -153,6 +161,11 @@ public class FlashAnimationTests
         Assert.False(snd.isPlaying);
         Host.Run(0.1f);
         Assert.True(snd.isPlaying);
+        FlashMovieClip bare = Clip(m, "shapes"); // its label "event" alone names a range
+        bare.onTimelineEvent += (name, clip) => events.Add(name);
+        bare.play(0);
+        Host.Run(0.3f);
+        Assert.DoesNotContain("Exception", Out);
     }
 
     [Fact]
@@ -177,6 +190,10 @@ public class FlashAnimationTests
         Host.Frame();
         Assert.False(child.gameObject.activeSelf);
         Assert.Equal(4, Drawn(parent).Length);
+        FlashMovieClip fresh = Clip(parent.mother, "parent");
+        Clip(parent.mother, "child", fresh);
+        fresh.generateCompleteSubhiearcy(); // the child not yet listed is taken in, not made again
+        Assert.Equal(1, fresh.transform.childCount);
     }
 
     [Fact]

@@ -214,12 +214,12 @@ public class informationMenu : MonoBehaviour
 					float porc_height = 100;
 					if (item.Element("imageWidthScale")!=null)
 					{
-						porc_width = float.Parse(item.Element("imageWidthScale").Value);
+						porc_width = float.Parse(item.Element("imageWidthScale").Value, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					
 					if (item.Element("imageHeightScale")!=null)
 					{
-						porc_height = float.Parse(item.Element("imageHeightScale").Value);
+						porc_height = float.Parse(item.Element("imageHeightScale").Value, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					
 					Vector3 sca = gobIm.transform.localScale;
@@ -409,7 +409,7 @@ public class informationMenu : MonoBehaviour
 		{
 			// split on '.' and take sub part
 			strHolderArray = _localUrl.Split('.');
-			_localUrl = strHolderArray[strHolderArray.Length-2];
+			_localUrl = string.Join(".", strHolderArray, 0, strHolderArray.Length-1);
 		}
 		_localUrl = _localUrl + ".png";
 		

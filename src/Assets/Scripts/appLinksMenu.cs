@@ -37,7 +37,7 @@ public class appLinksMenu : MonoBehaviour
 	}
 	
 	void Start () {
-		
+		hasBeenActivated = true;
 		
 	}
 	
@@ -248,7 +248,7 @@ public class appLinksMenu : MonoBehaviour
 		
 		if(url.Contains(".")){
 			parts = url.Split('.');
-			url = parts[parts.Length-2];
+			url = string.Join(".", parts, 0, parts.Length-1);
 		}
 		
 		url += ".png";
@@ -281,7 +281,7 @@ public class appLinksMenu : MonoBehaviour
 	void onFeaturedAppClicked(){
 		print("Featured app clicked");
 		
-		if(featuredAppUrl != string.Empty) Application.OpenURL(featuredAppLink);
+		if(!string.IsNullOrEmpty(featuredAppLink)) Application.OpenURL(featuredAppLink);
 	}
     
     public Texture2D getFeaturedAppIcon()

@@ -28,7 +28,7 @@ public class productsMenu : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	
-		
+		hasBeenActivated = true;
 	}
 
 	void Update(){
@@ -190,7 +190,7 @@ public class productsMenu : MonoBehaviour {
 		//Strip file ending
 		if(urlEnd.Contains(".")){
 			parts = urlEnd.Split('.');
-			urlEnd = parts[parts.Length-2];
+			urlEnd = string.Join(".", parts, 0, parts.Length-1);
 		}
 		
 		urlEnd += ".png";

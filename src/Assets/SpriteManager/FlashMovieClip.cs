@@ -175,7 +175,7 @@ public class FlashMovieClip : FlashDisplayObject
             Debug.LogError("addFrameScript sequenceName not found: " + sequenceName);
             return;
         }
-        if (frame < 0 || frame > seq.endFrame)
+        if (frame < 0 || frame > seq.endFrame - seq.startframe)
         {
             Debug.LogError("addFrameScript on " + sequenceName + " out of range: " + frame);
             return;
@@ -209,6 +209,7 @@ public class FlashMovieClip : FlashDisplayObject
         returnToOriginOnPlayStop = false;
         loop = false;
 
+        curAnimationSequence = null;
         curPlayingSequenceName = string.Empty;
     }
     public void stop()
@@ -385,12 +386,12 @@ public class FlashMovieClip : FlashDisplayObject
                     string lab = myseq.frames[cframe].label;
                     string[] tkns = lab.Split(new char[] { '_' });
 
-                    if (tkns[0] == "event")
+                    if (tkns[0] == "event" && tkns.Length > 1)
                     {
                         if (onTimelineEvent != null)
                             onTimelineEvent(lab.Substring(tkns[0].Length + 1), this);
                     }
-                    else if (tkns[0] == "sound" || tkns[0] == "soundevent")
+                    else if ((tkns[0] == "sound" || tkns[0] == "soundevent") && tkns.Length > 1)
                     {
                         if (onSoundEvent != null)
                             onSoundEvent(lab.Substring(tkns[0].Length + 1), this);
@@ -973,6 +974,7 @@ public class FlashMovieClip : FlashDisplayObject
                                         }
                                         fmc.instanceName = fmc.movieclipname; // <<- This might cause conflicts later. Like when trying to find a name in a huge komplex line in flash // I'm wondering about this...
                                         children.Add(fmc);
+                                        childMc = fmc;
                                     }
                                 }
                             }

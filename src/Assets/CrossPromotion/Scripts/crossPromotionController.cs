@@ -113,7 +113,7 @@ public class crossPromotionController : MonoBehaviour {
 				xmlSingleFileConfigUrl = CrossPromotionSettings.SINGLE_CONFIGFILE_URL;
 				WWW wwwDummy = new WWW( xmlSingleFileConfigUrl );
 				yield return new WaitForSeconds(2);
-				CrossPromotionSettings.isOnline = (wwwDummy.error==null);
+				CrossPromotionSettings.isOnline = (wwwDummy.isDone && wwwDummy.error==null);
 			}
 		}
 
@@ -195,7 +195,7 @@ public class crossPromotionController : MonoBehaviour {
 				for (int i = 0; i<delimt.Length; i++) {
 					if (delimt[i].Contains("max-age")) {
 						string[] maxageVal = delimt[i].Split('=');
-						maxAge = int.Parse(maxageVal[1]);
+						maxAge = int.Parse(maxageVal[1]) / 86400;
 						break;
 					}
 				}
@@ -245,13 +245,11 @@ public class crossPromotionController : MonoBehaviour {
 			switch (_type) {
 			case "minimumVersion":
 				string strMinimumVersion = _linkNode.Value; 
-				strMinimumVersion = strMinimumVersion.Replace(".", string.Empty);
-				int minimumVersion = int.Parse(strMinimumVersion);
+				System.Version minimumVersion = new System.Version(strMinimumVersion);
 				print (" MinimumVersion: " + minimumVersion);
 
 		        string strCurrentVersion = CrossPromotionSettings.BUNDLEVERSION;
-		        strCurrentVersion = strCurrentVersion.Replace(".", string.Empty);
-		        if (int.Parse(strCurrentVersion) < minimumVersion) {
+		        if (new System.Version(strCurrentVersion) < minimumVersion) {
 		        	singlefileUrlResult = eSinglefileUrlResult.versionOld;
 		        	print ("Version outdated!");
 		        }

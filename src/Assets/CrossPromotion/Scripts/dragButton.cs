@@ -58,7 +58,7 @@ public class dragButton : MonoBehaviour {
 					toPos = topPos.y-transform.position.y;
 				}			
 			}
-			iTween.MoveBy (gameObject, iTween.Hash("y" , toPos, "time" , 0.5f, "easetype", "easeOutSine"));
+			iTween.MoveBy (gameObject, iTween.Hash("name", "MoveBy", "y" , toPos, "time" , 0.5f, "easetype", "easeOutSine"));
 		}
 	}
 

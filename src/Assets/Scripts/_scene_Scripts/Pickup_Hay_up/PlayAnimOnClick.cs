@@ -19,7 +19,7 @@ public class PlayAnimOnClick : MonoBehaviour
 	{
 		mc_resume_clip.play(resume_loop_frame, true);
 		
-		if (sndClick.loop)
+		if (sndClick && sndClick.loop)
 		{
 			sndClick.Stop();
 		}	
