@@ -107,6 +107,9 @@ public static class Game
 		Start(args.Length > 0 ? args[0] : "scene_010_Splash");
 		string line;
 		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
-			Command(line);
+		{
+			try { Command(line); }
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Console.WriteLine("Bad command: " + line); }
+		}
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 [Collection("engine")]
@@ -22,5 +24,13 @@ public class SplashTests : GameTest
 		Assert.Equal("end", Clip("mc_splashAnim").curPlayingSequenceName);
 		Game.Command("wait 3");
 		Assert.Contains("Loaded level: scene_020_BuildBoat", Out);
+
+		// The start reading a player's input: a misspelt key or missing or wrong numbers are reported, and it reads on.
+		Console.SetIn(new StringReader("key Escap\nclick 5\ndrag a b\nlook\n"));
+		Game.Main(new[] { "scene_020_BuildBoat" });
+		Assert.Contains("Bad command: key Escap", Out);
+		Assert.Contains("Bad command: click 5", Out);
+		Assert.Contains("Bad command: drag a b", Out);
+		Assert.Contains("clip mcAnim", Out);
 	}
 }
