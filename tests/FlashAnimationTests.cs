@@ -166,6 +166,7 @@ public class FlashAnimationTests : GameTest
         bare.play(0);
         Host.Run(0.3f);
         Assert.DoesNotContain("Exception", Out);
+        Assert.Equal(new[] { "hit" }, events); // and fires no event
     }
 
     [Fact]
